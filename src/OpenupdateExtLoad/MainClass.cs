@@ -47,7 +47,6 @@ namespace OpenupdateExtLoad
             // resolve there.
             start.WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             start.UseShellExecute = false;
-            start.RedirectStandardOutput = true;
             using (Process process = Process.Start(start)) {
                 try {
                 } finally {
