@@ -3,6 +3,7 @@ BIN = bin
 LAUNCHER = $(BIN)/OpenupdateExtLoad.exe
 WINDOW = $(BIN)/OpenUpdateExtLoadGtk.exe
 TESTS = $(BIN)/OpenupdateExtLoad.Tests.dll
+TEST_SOURCES = $(wildcard tests/*.cs)
 CONF = $(BIN)/conf/openupdate/integrate $(BIN)/conf/openupdate/load
 
 all: $(LAUNCHER) $(WINDOW) $(CONF)
@@ -19,8 +20,8 @@ $(BIN)/conf/openupdate/%: conf/openupdate/%
 	mkdir -p $(dir $@)
 	cp $< $@
 
-$(TESTS): $(wildcard tests/*.cs) $(WINDOW)
-	$(MCS) -target:library -pkg:nunit -pkg:gtk-sharp-2.0 -r:$(WINDOW) -out:$@ $(wildcard tests/*.cs)
+$(TESTS): $(TEST_SOURCES) $(WINDOW)
+	$(MCS) -target:library -pkg:nunit -pkg:gtk-sharp-2.0 -r:$(WINDOW) -out:$@ $(TEST_SOURCES)
 
 check: all $(TESTS)
 	xvfb-run -a nunit-console -nologo $(TESTS)
