@@ -81,6 +81,25 @@ namespace OpenupdateExtLoad.Tests
 		}
 
 		[Test]
+		public void KeepsStagedSubfolderWhoseFileFailedToMove ()
+		{
+			Write ("conf/openupdate/integrate", "1");
+			Write ("conf/openupdate/load", "/bin/sh\nrun.sh\n");
+			// A folder stands where the staged file should go, so moving the file fails.
+			Write ("lib/x.txt/inner", "inner");
+			Write ("updates/lib/x.txt", "new");
+			Write ("updates/lib/y.txt", "new");
+			Write ("updates/done/z.txt", "new");
+
+			Assert.AreEqual (255, RunLauncher ());
+			Assert.AreEqual ("0:", WaitForRan ());
+			Assert.AreEqual ("new", Read ("lib/y.txt"));
+			Assert.AreEqual ("new", Read ("done/z.txt"));
+			Assert.AreEqual ("new", Read ("updates/lib/x.txt"));
+			Assert.IsFalse (Directory.Exists (Path.Combine (dir, "updates/done")));
+		}
+
+		[Test]
 		public void LeavesUpdatesUnlessIntegrateIsOneAndStartsOneLineLoadWithoutArguments ()
 		{
 			Write ("conf/openupdate/integrate", "0");

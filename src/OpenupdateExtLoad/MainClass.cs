@@ -24,8 +24,8 @@ namespace OpenupdateExtLoad
                 // subfolder.
                 if (Directory.Exists(localPath + "updates") && !isEmptyFolder(localPath + "updates")) {
                     moveDirectoryFiles(localPath + "updates", localPath);
-                    // Only subfolders are deleted here, so loose files that failed to move stay in
-                    // the staging folder and are retried on the next launch.
+                    // Only subfolders that no longer hold a file are deleted here, so files that
+                    // failed to move stay in the staging folder and are retried on the next launch.
                     emptyDirectoryFormDirecotry(localPath + "updates");
                 }
             }
@@ -127,7 +127,9 @@ namespace OpenupdateExtLoad
             foreach (String s in arrDirectory) {
                 String directoryName = Path.GetFileName(s);
                 try {
-                    Directory.Delete(path + directoryName, true);
+                    if (Directory.GetFiles(path + directoryName, "*", SearchOption.AllDirectories).Length == 0) {
+                        Directory.Delete(path + directoryName, true);
+                    }
                 } catch (Exception e) {
                     String str = e.ToString();
                 }
