@@ -12,7 +12,7 @@ $(LAUNCHER): src/OpenupdateExtLoad/MainClass.cs
 	mkdir -p $(BIN)
 	$(MCS) -out:$@ $^
 
-$(WINDOW): src/OpenupdateExtLoad/MainClass.2.cs src/MainWindow.cs src/Stetic/Stetic.cs
+$(WINDOW): src/OpenupdateExtLoad/WindowMainClass.cs src/MainWindow.cs src/Stetic/Stetic.cs
 	mkdir -p $(BIN)
 	$(MCS) -pkg:gtk-sharp-2.0 -r:Mono.Posix -out:$@ $^
 
