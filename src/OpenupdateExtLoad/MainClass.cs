@@ -26,7 +26,7 @@ namespace OpenupdateExtLoad
                     moveDirectoryFiles(localPath + "updates", localPath);
                     // Only subfolders that no longer hold a file are deleted here, so files that
                     // failed to move stay in the staging folder and are retried on the next launch.
-                    emptyDirectoryFormDirecotry(localPath + "updates");
+                    emptyDirectoryFromDirectory(localPath + "updates");
                 }
             }
             StartProcess();
@@ -61,9 +61,9 @@ namespace OpenupdateExtLoad
             return FileRead(file).Trim() == "1";
         }
 
-        private static string FileRead(String directory)
+        private static string FileRead(String file)
         {
-            FileStream fs = new FileStream(directory, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             StreamReader sr = new StreamReader(fs);
             String str = sr.ReadToEnd();
             sr.Close();
@@ -118,7 +118,7 @@ namespace OpenupdateExtLoad
             }
         }
 
-        private static void emptyDirectoryFormDirecotry(String path)
+        private static void emptyDirectoryFromDirectory(String path)
         {
             if (!path.EndsWith(Path.DirectorySeparatorChar.ToString())) {
                 path = path + Path.DirectorySeparatorChar;
