@@ -48,9 +48,6 @@ namespace OpenupdateExtLoad
             start.WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             start.UseShellExecute = false;
             using (Process process = Process.Start(start)) {
-                try {
-                } finally {
-                }
             }
             // The launcher exits with -1 right after starting the program, without waiting for it.
             Environment.Exit(-1);
@@ -98,8 +95,7 @@ namespace OpenupdateExtLoad
                         File.Delete(stDestPath + fileName);
                     }
                     File.Move(stSourcePath + fileName, stDestPath + fileName);//重新移动文件夹到目标文件夹
-                } catch (Exception e) {
-                    String str = e.ToString();
+                } catch (Exception) {
                 }
             }
             string[] arrDirectory = Directory.GetDirectories(stSourcePath);
@@ -112,8 +108,7 @@ namespace OpenupdateExtLoad
                     // The recursion handles nested folders; each level overwrites existing files
                     // and merges into existing folders.
                     moveDirectoryFiles(stSourcePath + directoryName, stDestPath + directoryName);//执行递归
-                } catch (Exception e) {
-                    String str = e.ToString();
+                } catch (Exception) {
                 }
             }
         }
@@ -130,8 +125,7 @@ namespace OpenupdateExtLoad
                     if (Directory.GetFiles(path + directoryName, "*", SearchOption.AllDirectories).Length == 0) {
                         Directory.Delete(path + directoryName, true);
                     }
-                } catch (Exception e) {
-                    String str = e.ToString();
+                } catch (Exception) {
                 }
             }
         }

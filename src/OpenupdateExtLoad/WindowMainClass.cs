@@ -28,7 +28,7 @@ namespace OpenUpdateExtLoad
 		    procInfo.UseShellExecute = false;
 		    procInfo.RedirectStandardOutput = true;
 		  
-		    System.Diagnostics.Process proc = System.Diagnostics.Process.Start (procInfo);
+		    System.Diagnostics.Process.Start (procInfo);
 		}
 		
 		/// <summary>
@@ -59,9 +59,8 @@ namespace OpenUpdateExtLoad
 		 
 		            System.IO.File.Move (stSourcePath + stFileName, stDestPath + stFileName);
 		        }
-		        catch (Exception ex)
+		        catch (Exception)
 		        {
-		            string Message = ex.ToString ();
 		        }
 		    }
 		 
@@ -78,9 +77,8 @@ namespace OpenUpdateExtLoad
 		 
 		            moveDirectoryFiles (stSourcePath + stDirName, stDestPath + stDirName);
 		        }
-		        catch (Exception ex)
+		        catch (Exception)
 		        {
-		            string Message = ex.ToString ();
 		        }
 		    }
 		}
